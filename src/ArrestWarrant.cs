@@ -235,7 +235,7 @@ namespace ArrestWarrant
 		/// </summary>
 		string SplitCamelCase(string s)
         {
-            return Regex.Replace(s, @"(\B[A-Z]+?(?=[A-Z][^A-Z])|\B[A-Z]+?(?=[^A-Z]))", " $1");
+            return Regex.Replace(s, @"(\B[A-Z]+?(?=[A-Z][^A-Z])|\B[A-Z]+?(?![A-Z]))", " $1");
         }
 
 		string _vehicleUsed;

@@ -105,7 +105,7 @@ namespace ArrestWarrant
 				else
 				{
 					string pedModel = ((PedHash)playerPed.Model.Hash).ToString();
-					_pedModel = pedModel;
+					_pedModel = SplitCamelCase(pedModel);
 				}
 			}
 
@@ -163,7 +163,7 @@ namespace ArrestWarrant
 								float multiplier = 0;
 								// Per tick a full match adds 0.8; at that rate a cop starting from
 								// 1 passes 100 after about 124 ticks.
-								if (SplitCamelCase(((VehicleHash)playerPed.CurrentVehicle.Model.Hash).ToString()) == _vehicleUsed)
+								if (((VehicleHash)playerPed.CurrentVehicle.Model.Hash).ToString() == _vehicleUsed)
 								{
 									multiplier += 0.3f;
 								}

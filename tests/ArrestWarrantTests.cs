@@ -140,4 +140,25 @@ public class ArrestWarrantTests
 		Tick();
 		Assert.Contains("Alertness: 4", Tick(10));
 	}
+
+	[Fact]
+	public void LookOfSeveralWordsRecordedWhileWantedKeepsWarrantWhenUnchanged()
+	{
+		Game.Player.WantedLevel = 1;
+		Tick(2);
+		Game.Player.WantedLevel = 0;
+		Tick();
+		Assert.Contains("WARRANT ACTIVE", Tick());
+	}
+
+	[Fact]
+	public void CopMatchesRecordedVehicleModelOfSeveralWords()
+	{
+		player.CurrentVehicle = car;
+		Game.Player.WantedLevel = 2;
+		Tick();
+		Game.Player.WantedLevel = 0;
+		Tick();
+		Assert.Contains("Alertness: 8", Tick(10));
+	}
 }

@@ -42,6 +42,8 @@ namespace ArrestWarrant
 			if (wantedLevel > 0)
 			{
 				lastWanted = wantedLevel;
+				wantedMultiplier.Clear();
+				_copBars.Clear();
 			}
 
             if (_warrantActive)

@@ -126,6 +126,9 @@ public class ArrestWarrantTests
 		Assert.Equal(0, Game.Player.WantedLevel);
 		Tick(200);
 		Assert.Equal(3, Game.Player.WantedLevel);
+		Game.Player.WantedLevel = 0;
+		Tick(2);
+		Assert.Equal(0, Game.Player.WantedLevel);
 	}
 
 	[Fact]

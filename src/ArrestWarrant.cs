@@ -192,10 +192,10 @@ namespace ArrestWarrant
 							// The "##" format drops the decimals, so 12.6 shows as "13".
 							_copBars[ped.Handle].CallFunction("SET_PLAYER_NAME", ("Alertness: " + wantedMultiplier[ped.Handle].ToString("##")));
 							
-							Vector3 diffCordination = playerPed.Position - ped.Position;
+							Vector3 diffCoordinates = playerPed.Position - ped.Position;
 							// Converts radians to degrees; Atan keeps the result within ±90, and a
 							// zero Y difference divides by zero.
-							float angle = (float)(57.29578 * Math.Atan(diffCordination.X / diffCordination.Y));
+							float angle = (float)(57.29578 * Math.Atan(diffCoordinates.X / diffCoordinates.Y));
 							_copBars[ped.Handle].Render3D(ped.Position + new Vector3(0, 0, 2), new Vector3(0, 0, Math.Abs(angle)), new Vector3(6, 3, 1));
 
 							// Restores the wanted level from before the warrant, not a fixed

@@ -42,7 +42,7 @@ namespace ArrestWarrant
 			if (wantedLevel > 0)
 			{
 				lastWanted = wantedLevel;
-				wantedMultiplier.Clear();
+				_copAlertness.Clear();
 				_copBars.Clear();
 			}
 
@@ -158,39 +158,39 @@ namespace ArrestWarrant
 					bool isTargeted = Function.Call<bool>((Hash)0x0267D00AF114F17A, ped, playerPed);
                     if (IsPedCop(ped) && isTargeted && Function.Call<bool>((Hash)0xE659E47AF827484B, ped))
 					{
-						if (_copBars.ContainsKey(ped.Handle) && wantedMultiplier.ContainsKey(ped.Handle))
+						if (_copBars.ContainsKey(ped.Handle) && _copAlertness.ContainsKey(ped.Handle))
 						{
 							if (playerPed.IsInVehicle())
 							{
-								float multiplier = 0;
+								float alertnessGain = 0;
 								// Per tick a full match adds 0.8; at that rate a cop starting from
 								// 1 passes 100 after about 124 ticks.
 								if (((VehicleHash)playerPed.CurrentVehicle.Model.Hash).ToString() == _vehicleUsed)
 								{
-									multiplier += 0.3f;
+									alertnessGain += 0.3f;
 								}
 								if (playerPed.CurrentVehicle.NumberPlate == _vehiclePlate)
 								{
-									multiplier += 0.2f;
+									alertnessGain += 0.2f;
 								}
 								if (SplitCamelCase(playerPed.CurrentVehicle.PrimaryColor.ToString()) == _vehicleColor)
 								{
-									multiplier += 0.2f;
+									alertnessGain += 0.2f;
 								}
 								if (SplitCamelCase(((PedHash)playerPed.Model.Hash).ToString()) == _pedModel)
 								{
-									multiplier += 0.1f;
+									alertnessGain += 0.1f;
 								}
-								wantedMultiplier[ped.Handle] += multiplier;
+								_copAlertness[ped.Handle] += alertnessGain;
 							}
 							else
 							{
 								// On foot a flat 0.3 is added per tick, with no outfit check.
-								wantedMultiplier[ped.Handle] += 0.3f;
+								_copAlertness[ped.Handle] += 0.3f;
 							}
 
 							// The "##" format drops the decimals, so 12.6 shows as "13".
-							_copBars[ped.Handle].CallFunction("SET_PLAYER_NAME", ("Alertness: " + wantedMultiplier[ped.Handle].ToString("##")));
+							_copBars[ped.Handle].CallFunction("SET_PLAYER_NAME", ("Alertness: " + _copAlertness[ped.Handle].ToString("##")));
 							
 							Vector3 diffCoordinates = playerPed.Position - ped.Position;
 							// Converts radians to degrees; Atan keeps the result within ±90, and a
@@ -200,7 +200,7 @@ namespace ArrestWarrant
 
 							// Restores the wanted level from before the warrant, not a fixed
 							// level.
-							if (wantedMultiplier[ped.Handle] > 100f)
+							if (_copAlertness[ped.Handle] > 100f)
 							{
 								Game.Player.WantedLevel = lastWanted;
 							}
@@ -210,7 +210,7 @@ namespace ArrestWarrant
 							// The first sighting only registers the cop and its overhead bar;
 							// alertness starts building on the next tick.
 							_copBars.Add(ped.Handle, new Scaleform());
-							wantedMultiplier.Add(ped.Handle, 1f);	
+							_copAlertness.Add(ped.Handle, 1f);	
 							_copBars[ped.Handle].Load("PLAYER_NAME_01");						
 						}
 					}
@@ -251,7 +251,7 @@ namespace ArrestWarrant
 		bool _warrantActive;
 		int lastWanted = 0;
 		UIText wantedHud;
-		Dictionary<int, float> wantedMultiplier = new Dictionary<int, float>();
+		Dictionary<int, float> _copAlertness = new Dictionary<int, float>();
 		Dictionary<int, Scaleform> _copBars = new Dictionary<int, Scaleform>();
 		int[] drawablesArray = new int[15];
 		int[] texturesArray = new int[15];

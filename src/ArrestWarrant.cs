@@ -96,18 +96,14 @@ namespace ArrestWarrant
 			{
 			    if (playerPed.IsInVehicle())
 				{
-					string vehicleUsed = ((VehicleHash)playerPed.CurrentVehicle.Model.Hash).ToString();
-					string vehicleColor = SplitCamelCase(playerPed.CurrentVehicle.PrimaryColor.ToString());
-					string vehiclePlate = playerPed.CurrentVehicle.NumberPlate;
-					_vehicleUsed = vehicleUsed;
-					_vehicleColor = vehicleColor;
-					_vehiclePlate = vehiclePlate;
+					_vehicleUsed = ((VehicleHash)playerPed.CurrentVehicle.Model.Hash).ToString();
+					_vehicleColor = SplitCamelCase(playerPed.CurrentVehicle.PrimaryColor.ToString());
+					_vehiclePlate = playerPed.CurrentVehicle.NumberPlate;
 					_vehicle = playerPed.CurrentVehicle;
 				}
 				else
 				{
-					string pedModel = ((PedHash)playerPed.Model.Hash).ToString();
-					_pedModel = SplitCamelCase(pedModel);
+					_pedModel = SplitCamelCase(((PedHash)playerPed.Model.Hash).ToString());
 				}
 			}
 
@@ -229,7 +225,6 @@ namespace ArrestWarrant
 
 		void OnKeyDown(object sender, KeyEventArgs e)
         {
-            Ped playerPed = Game.Player.Character;
 		}
 
 		/// <summary>

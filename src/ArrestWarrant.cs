@@ -117,7 +117,7 @@ namespace ArrestWarrant
 					string vehicleUsed = ((VehicleHash)playerPed.CurrentVehicle.Model.Hash).ToString();
 					string vehicleColor = SplitCamelCase(playerPed.CurrentVehicle.PrimaryColor.ToString());
 					string vehiclePlate = playerPed.CurrentVehicle.NumberPlate;
-					string message1 = string.Format("~r~ARREST WARRANT ISSUED~w~\nUnidentified criminal escaping on vehicle.");
+					string message1 = "~r~ARREST WARRANT ISSUED~w~\nUnidentified criminal escaping on vehicle.";
 					string message2 = string.Format("Vehicle description: Model ~b~{0}~w~, Color ~b~{1}~w~, License ~b~{2}~w~", SplitCamelCase(vehicleUsed), vehicleColor, vehiclePlate);
 					UI.Notify(message1);
 					UI.Notify(message2);

@@ -63,7 +63,7 @@ namespace ArrestWarrant
 				}
 				// Sized to match drawablesArray and texturesArray, so SequenceEqual compares the
 				// same 15 component slots.
-				int[] checkDrw = new int[15], checkTxt = new int[15];
+				int[] checkDrw = new int[drawablesArray.Length], checkTxt = new int[texturesArray.Length];
 				for (int i = 0; i < drawablesArray.Length; i++)
 				{
 					checkDrw[i] = Function.Call<int>(Hash.GET_PED_DRAWABLE_VARIATION, playerPed, i);
